@@ -39,6 +39,7 @@ namespace DalteVel.RDL
 			copy.selField.AddRange(this.selField);
 			copy.selTable.AddRange(this.selTable);
 			copy.Tablas.AddRange(this.Tablas);
+			copy.TblsGral.AddRange(this.TblsGral);
 			copy.xmldoc = this.xmldoc;  //el documento es de solo lectura
 			return copy;
 		}
@@ -639,6 +640,8 @@ namespace DalteVel.RDL
 								newdep.Tabla2 = dep.Tabla1;
 								newdep.Campos1 = dep.Campos2;
 								newdep.Campos2 = dep.Campos1;
+								newdep.AliasTbl1 = dep.AliasTbl2;
+								newdep.AliasTbl2 = dep.AliasTbl1;
 								//busca si la dependencia existe
 								if (!lstJoins.Contains(newdep) && !lstJoins.Contains(dep))
 								{
@@ -675,6 +678,8 @@ namespace DalteVel.RDL
 										newdep.Tabla2 = dep.Tabla1;
 										newdep.Campos1 = dep.Campos2;
 										newdep.Campos2 = dep.Campos1;
+										newdep.AliasTbl1 = dep.AliasTbl2;
+										newdep.AliasTbl2 = dep.AliasTbl1;
 										//busca si la dependencia existe
 										if (!lstJoins.Contains(newdep) && !lstJoins.Contains(dep))
 										{
@@ -704,6 +709,8 @@ namespace DalteVel.RDL
 										newdep.Tabla2 = dep.Tabla1;
 										newdep.Campos1 = dep.Campos2;
 										newdep.Campos2 = dep.Campos1;
+										newdep.AliasTbl1 = dep.AliasTbl2;
+										newdep.AliasTbl2 = dep.AliasTbl1;
 										//busca si la dependencia existe
 										if (!lstJoins.Contains(newdep) && !lstJoins.Contains(dep))
 										{
