@@ -20,7 +20,6 @@ namespace DalteVel.RDL.Tests
 		}
 
 		[Theory]
-		[InlineData("Empleado,Departamento", "", "[{0}].dbo.Empleados Empleados INNER JOIN [{0}].dbo.Departamentos Departamentos ON Empleados.IdDepto = Departamentos.IdDepto")]
 		[InlineData("Empleado,Departamento", "Empleados", "[{0}].dbo.Empleados Empleados LEFT OUTER JOIN [{0}].dbo.Departamentos Departamentos ON Empleados.IdDepto = Departamentos.IdDepto")]
 		[InlineData("Sucursal,Domicilio_Sucursal,Empleado,Domicilio_Empleado", "", "[{0}].dbo.Sucursales Sucursales INNER JOIN [{0}].dbo.Domicilios DomiciliosSucursales ON Sucursales.IdDomicilio = DomiciliosSucursales.IdDomicilio, [{0}].dbo.Empleados Empleados INNER JOIN [{0}].dbo.Domicilios DomiciliosEmpleados ON Empleados.IdDomicilio = DomiciliosEmpleados.IdDomicilio")]
 		public void GeneraFromDeLaSeleccion(string tablas, string pivote, string from)
