@@ -292,6 +292,7 @@ namespace DalteVel.RDL
 			{
 				regKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Ejemplo Software, SA CV\FormasPreimpresasi");
 				path = (string)regKey.GetValue("CONFIGPATH");
+				regKey.Close();
 
 				if (path == null)
 				{
