@@ -144,7 +144,7 @@ namespace DalteVel.RDL
 												switch(cmp.Name)
 												{
 													case "Tipo":
-														stFil.Tipo = cmp.InnerText.ToCharArray()[0];
+														stFil.Tipo = cmp.InnerText[0];
 														break;
 													case "Tabla":
 														stFil.tabla = cmp.InnerText;
@@ -314,14 +314,12 @@ namespace DalteVel.RDL
 
 		private string getPathSchema(string _DataProvider)
 		{
-			string file_path = "";
-			string conf_path = null;
-			conf_path = getPathConfig(_DataProvider);
+			string file_path = null;
+			string conf_path = getPathConfig(_DataProvider);
 
 			XmlDocument docFiles = new XmlDocument();
 			docFiles.XmlResolver = null;
 			docFiles.Load(conf_path + "general_fp_cfg.xml");
-			file_path = null;
 
 			XmlNode node = docFiles.SelectSingleNode("//config");
 			foreach (XmlNode cnode in node.ChildNodes)
@@ -605,9 +603,7 @@ namespace DalteVel.RDL
 					throw new Exception("Necesitas conectarte a una empresa");
 				}
 			}
-			string Query = GeneraConsulta();			
-			
-			return String.Format(Query,ctiParam.Empresa);
+			return String.Format(GeneraConsulta(),ctiParam.Empresa);
 		}
 
 		public void AgregaJoin()
