@@ -3,6 +3,10 @@ using System.IO;
 using System.Xml;
 using Microsoft.Win32;
 using DalteVel.RDL;
+using Xunit;
+
+/* El registro de Mono no admite que varios hilos abran y cierren la misma llave a la vez */
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace DalteVel.RDL.Tests
 {
@@ -15,7 +19,9 @@ namespace DalteVel.RDL.Tests
 
 		static Ambiente()
 		{
-			Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Ejemplo Software, SA CV\FormasPreimpresasi").SetValue("CONFIGPATH", Path.Combine(Raiz, "config"));
+			RegistryKey llave = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Ejemplo Software, SA CV\FormasPreimpresasi");
+			llave.SetValue("CONFIGPATH", Path.Combine(Raiz, "config"));
+			llave.Close();
 		}
 
 		public static BriteVexDiccionario Selecciona(params string[] descripciones)
