@@ -440,29 +440,29 @@ namespace DalteVel.RDL
 			/* Recupera las tablas comunes para agregarles a la lista de tablas
 			 * con el alias correspondiente */
 			{
-				List<strucTablas> x = new List<strucTablas>(this.Tablas);
+				List<strucTablas> lstTablasAlias = new List<strucTablas>(this.Tablas);
 				this.TblsGral = new List<strucTablas>(this.Tablas);
 				foreach (strucTablas table in this.Tablas)
 				{
 					if (table.esComun)
 					{
-						x.Remove(table);
+						lstTablasAlias.Remove(table);
 						foreach (strucDepends dep in this.Depends)
 						{
 							if (dep.Tabla1 == table.name)
 							{
-								x.Add(new strucTablas(table.name, table.desc + "_" + this.buscaTablaXNombre(dep.Tabla2), table.tipo));
-								Depends[Depends.IndexOf(dep)].AliasTbl1 = dep.Tabla1 + dep.Tabla2;
+								lstTablasAlias.Add(new strucTablas(table.name, table.desc + "_" + this.buscaTablaXNombre(dep.Tabla2), table.tipo));
+								dep.AliasTbl1 = dep.Tabla1 + dep.Tabla2;
 							}
 							if (dep.Tabla2 == table.name)
 							{
-								x.Add(new strucTablas(table.name, table.desc + "_" + this.buscaTablaXNombre(dep.Tabla1), table.tipo));
-								Depends[Depends.IndexOf(dep)].AliasTbl2 = dep.Tabla2 + dep.Tabla1;
+								lstTablasAlias.Add(new strucTablas(table.name, table.desc + "_" + this.buscaTablaXNombre(dep.Tabla1), table.tipo));
+								dep.AliasTbl2 = dep.Tabla2 + dep.Tabla1;
 							}
 						}
 					}
 				}
-				this.Tablas = new List<strucTablas>(x);
+				this.Tablas = new List<strucTablas>(lstTablasAlias);
 			}
 		}
 
